@@ -130,7 +130,7 @@ public class GameController : MonoBehaviour {
                 Destroy(relayHit.transform.gameObject);
                 ResourceManager.SINGLETON.ReturnRelay();
             }
-            else if (ResourceManager.SINGLETON.UseAvailableRelay() && Physics.Raycast(ray, out RaycastHit relayLayerHit, 100f, relayLayer))
+            else if (Physics.Raycast(ray, out RaycastHit relayLayerHit, 100f, relayLayer) && ResourceManager.SINGLETON.UseAvailableRelay())
             {
                 PrintDebugMsg("Hit the relay layer.");
 

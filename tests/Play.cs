@@ -15,9 +15,16 @@ static class Play
 {
     public static string Run(params string[] commands)
     {
+        Console.SetOut(new StringWriter());
+        Program.Boot();
+        return Then(commands);
+    }
+
+    // Goes on from where the game stands.
+    public static string Then(params string[] commands)
+    {
         var output = new StringWriter();
         Console.SetOut(output);
-        Program.Boot();
         foreach (var command in commands)
         {
             Program.Run(command);
@@ -35,8 +42,8 @@ static class Play
         return Engine.Objects.Count(o => o.name == name);
     }
 
-    public static T Field<T>(object target, string field)
+    public static FieldInfo Field(object target, string field)
     {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
     }
 }
