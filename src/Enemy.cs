@@ -157,6 +157,7 @@ public class Enemy : MonoBehaviour
             // movePath is built in ManaTrail.Start; when an enemy reads it before that runs, it
             // can still be unassigned.
             List<GameObject> manaPath = this.manaHead.GetComponent<ManaTrail>().movePath;
+            this.looseCond = false;
             if(manaPath.Count > 0)
             {
                 foreach (Transform goal in goals)

@@ -164,6 +164,11 @@ public class LevelTests
         Play.Run("click -4 0", "click -2 0", "click 0 0", "click 2 0", "click 4 0", "mana", "wait 8");
         Assert.Equal(EnemyState.Aggro, Enemy().State);
         Assert.True(Vector3.Distance(Play.Find("Enemy").transform.position, Play.Find("Tree").transform.position) <= 1f);
+
+        // A stream ended at the tree out of the enemy's range; the next one, rerouted, does not.
+        Play.Run("click -4 -1.5", "click -1.6 -1.5", "click 0.8 -1.5", "click 3.2 -1.5", "click 5 -1.5", "mana", "wait 6");
+        Play.Then("click 5 -1.5", "click 3.2 -1.5", "click 0.8 -1.5", "click 0.5 -0.5", "click 2.5 0.5", "mana", "wait 8");
+        Assert.Equal(EnemyState.Idle, Enemy().State);
     }
 
     [Fact]
