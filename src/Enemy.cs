@@ -127,7 +127,7 @@ public class Enemy : MonoBehaviour
         if (Vector3.Distance(this.transform.position, manaHead.position) <= manaDetRange)
         {
             PrintDebugMsg("Mana head sensed!");
-            this.currTargetPoint = this.manaHead.transform.position;
+            this.currTargetPoint = this.manaHead.position;
             this.State = EnemyState.Aggro;
             this.animator.SetBool("isAggro", true);
             Instantiate(agroSound);

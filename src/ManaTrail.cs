@@ -125,7 +125,7 @@ public class ManaTrail : MonoBehaviour {
     // handles movement
     private void Move()
     {
-        GameObject tar = movePath[this.curNode].gameObject;
+        GameObject tar = movePath[this.curNode];
         Vector3 dir = tar.transform.position - this.transform.position;
         dir.Normalize();
 

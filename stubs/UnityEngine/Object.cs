@@ -77,7 +77,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get; private set; }
         public bool activeInHierarchy
         {
